@@ -1,0 +1,9 @@
+namespace SPSIN
+{
+    /// <summary>
+    /// The processing cycle of one page that the cycle receivers are called for
+    /// </summary>
+    public class SINCycleContext
+    {
+    }
+}
