@@ -16,7 +16,7 @@ namespace SPSIN.Tests
         public void WellFormedUidPutsTrackingScriptInHead()
         {
             string html = Program.Render("UA-12345-1");
-            Assert.Contains("_gaq.push(['_setAccount', 'UA-12345-1']);", html.Substring(0, html.IndexOf("</head>")));
+            Assert.Matches(@"^<head>\s*<script[^<]*_gaq.push\(\['_setAccount', 'UA-12345-1'\]\);[^<]*</script>\s*<title>", html);
             Assert.DoesNotContain("warning", html);
         }
 
@@ -69,7 +69,9 @@ namespace SPSIN.Tests
             File.WriteAllText(featureXml, "<Feature xmlns='http://schemas.microsoft.com/sharepoint/' Id='6f1bd2f0-4bb1-4a53-8a1b-0f5d0ac9a5a1' Scope='Web'><Properties>"
                 + "<Property Key='SINCycleReceiver' Value='SPSIN.Tests.UpperCaseReceiver, SPSIN.Tests'/></Properties></Feature>");
             SPWeb web = Program.CreateWeb(true);
-            web.Features.Add(SPFarm.Local.FeatureDefinitions.Add(featureXml).Id);
+            Guid featureId = SPFarm.Local.FeatureDefinitions.Add(featureXml).Id;
+            File.Delete(featureXml);
+            web.Features.Add(featureId);
             Program.AddResource(web, "UA-12345-1");
             string html = Program.RunPage(Program.CreatePage(), new SPContext(web, null, SPControlMode.Display));
             Assert.Contains("_GAQ.PUSH(['_SETACCOUNT', 'UA-12345-1']);", html);
