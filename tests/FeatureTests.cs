@@ -9,6 +9,9 @@ using Xunit;
 
 namespace SPSIN.Tests
 {
+    /// <summary>
+    /// Activating the features as SharePoint does
+    /// </summary>
     public class FeatureTests
     {
         [Fact]

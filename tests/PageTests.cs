@@ -8,6 +8,9 @@ using Xunit;
 
 namespace SPSIN.Tests
 {
+    /// <summary>
+    /// One page request through SPSIN's control, as the example runs it
+    /// </summary>
     public class PageTests
     {
         const string ListLink = "href=\"http://localhost/Lists/Resources\"";
@@ -78,6 +81,9 @@ namespace SPSIN.Tests
         }
     }
 
+    /// <summary>
+    /// A cycle receiver that rewrites the output
+    /// </summary>
     public class UpperCaseReceiver : SINCycleReceiver
     {
         public override string AfterProcessingComplete(SINCycleContext context, string Output)
