@@ -49,9 +49,13 @@ namespace SPSIN.Tests
         }
 
         [Fact]
-        public void ReaderSeesNoNotice()
+        public void ReaderAndAnonymousVisitorSeeNoNotice()
         {
             Assert.DoesNotContain("warning", Program.Render("", "Display", "other", "reader"));
+            SPWeb web = Program.CreateWeb(false);
+            web.CurrentUser = null;
+            Program.AddResource(web, "");
+            Assert.DoesNotContain("warning", Program.RunPage(Program.CreatePage(), new SPContext(web, null, SPControlMode.Display)));
         }
 
         [Fact]

@@ -50,9 +50,9 @@ namespace SPSIN.Handlers
                 //The UID is null, find out whether we're in display, new or edit mode
                 SPControlMode resourceFormMode = context.Context.FormContext.FormMode;
 
-                // Any mode other than Display counts as a form here, including Invalid, so such
-                // pages get no banner unless the current item is the resource itself.
-                if (resourceFormMode != SPControlMode.Display)
+                // Only New and Edit count as a form here, so Display and Invalid pages get the banner
+                // in the else branch below.
+                if (resourceFormMode == SPControlMode.New || resourceFormMode == SPControlMode.Edit)
                 {
                     //The user is in new or edit mode
 
@@ -132,7 +132,7 @@ namespace SPSIN.Handlers
                     //Find out whether we're in display, new or edit mode
                     SPControlMode resourceFormMode = context.Context.FormContext.FormMode;
 
-                    if (resourceFormMode != SPControlMode.Display)
+                    if (resourceFormMode == SPControlMode.New || resourceFormMode == SPControlMode.Edit)
                     {
                         //The user is in new or edit mode
 
@@ -238,7 +238,7 @@ _gaq.push(['_trackPageview']);
             try
             {
                 //If the web's current user is the site admin, show an error message on the page
-                if (context.Context.Web.CurrentUser.IsSiteAdmin)
+                if (context.Context.Web.CurrentUser != null && context.Context.Web.CurrentUser.IsSiteAdmin)
                 {
                     //First find the controls we'd like to place the error message in
                     Page parentPage = context.HttpContext.Handler as Page;
@@ -291,7 +291,7 @@ _gaq.push(['_trackPageview']);
             try
             {
                 //If the web's current user is the site admin, show an error message on the page
-                if (context.Context.Web.CurrentUser.IsSiteAdmin)
+                if (context.Context.Web.CurrentUser != null && context.Context.Web.CurrentUser.IsSiteAdmin)
                 {
                     //First find the controls we'd like to place the error message in
                     Page parentPage = context.HttpContext.Handler as Page;
